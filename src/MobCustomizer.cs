@@ -117,12 +117,12 @@ namespace BelneTra
                 if (smr)
                 {
                     Material[] smrMaterials = smr.sharedMaterials;
-                    // A single block is reused across this renderer's slots and applied per index.
-                    // This tints each slot without writing to the shared material asset that other
-                    // creatures use.
-                    MaterialPropertyBlock block = new MaterialPropertyBlock();
                     for (int i = 0; i < smrMaterials.Length; i++)
                     {
+                        // Each slot gets its own block, applied per index, so no tint carries over
+                        // from an earlier slot. This tints the slot without writing to the shared
+                        // material asset that other creatures use.
+                        MaterialPropertyBlock block = new MaterialPropertyBlock();
                         Material material = smrMaterials[i];
                         foreach (MaterialReplacement materialReplacement in materialReplacements)
                         {

@@ -101,10 +101,11 @@ namespace BelneTra.Tests
         public void MatchingSlotsAreTintedFromTheirPalette()
         {
             GameObject root = new GameObject("Creature");
-            SkinnedMeshRenderer body = NewRenderer(root, "Skin (Instance)", "Eyes", "Cloth");
+            SkinnedMeshRenderer body = NewRenderer(root, "Skin (Instance)", "Eyes", "Cloth", "Leather");
             SkinnedMeshRenderer hair = NewRenderer(Child(root, "Head"), "Hair");
-            MobCustomizer.MaterialReplacement skin = Entry("Skin", 3, true), hairEntry = Entry("Hair", 3, false), eyes = Entry("Eyes", 0, false);
-            MobCustomizer customizer = NewCustomizer(root, new List<MobCustomizer.MaterialReplacement> { skin, hairEntry, eyes });
+            MobCustomizer.MaterialReplacement skin = Entry("Skin", 3, true), hairEntry = Entry("Hair", 3, false), eyes = Entry("Eyes", 0, false), leather = Entry("Leather", 1, false);
+            leather.randomColor = false;
+            MobCustomizer customizer = NewCustomizer(root, new List<MobCustomizer.MaterialReplacement> { skin, hairEntry, eyes, leather });
             customizer.skinColors = new Color[] { new Color32(255, 0, 0, 255) };
             customizer.hairColors = new Color[] { new Color32(0, 0, 255, 255) };
             Start(customizer);
@@ -118,6 +119,8 @@ namespace BelneTra.Tests
             Assert.Null(Tint(body, 1));
             Assert.Null(eyes.replacementMaterial);
             Assert.Null(Tint(body, 2));
+            // A matching slot without a random colour keeps none of the tint set on an earlier slot.
+            Assert.Null(Tint(body, 3));
         }
 
         [Fact]
