@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Atavism;
-using UnityEngine.UI;
 using System.Linq;
 
 namespace BelneTra
