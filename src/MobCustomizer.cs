@@ -284,7 +284,7 @@ namespace BelneTra
                             shouldActivate = Random.Range(0, 2) == 0; // 0 or 1
                         }
 
-                        component.gameObject.SetActive(shouldActivate);
+                        component.SetActive(shouldActivate);
                     }
                 }
             }
@@ -296,7 +296,7 @@ namespace BelneTra
             {
                 foreach (GameObject component in mobComponent.gameObjects)
                 {
-                    component.gameObject.SetActive(false);
+                    component.SetActive(false);
                 }
             }
         }
