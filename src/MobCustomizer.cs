@@ -194,9 +194,9 @@ namespace BelneTra
                 }
             }
         }
-        Color GetRandomColor(MaterialReplacement mReplacement)
+        Color GetRandomColor(MaterialReplacement materialReplacement)
         {
-            if (mReplacement.trueForSkin)
+            if (materialReplacement.trueForSkin)
             {
                 // The upper bound is exclusive, so every palette entry can be picked. An empty
                 // palette would make the index 0 out of range.
